@@ -1,0 +1,4 @@
+namespace GalraNex.FtpServer.Data
+{
+    public delegate void AdditionalLogDelegate(object sender, string msg);
+}
