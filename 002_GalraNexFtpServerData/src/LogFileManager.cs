@@ -5,11 +5,6 @@ using System.Threading;
 namespace GalraNex.FtpServer.Data
 {
   /// <summary>
-  /// A params-based routine to notify that a log line has been produced.
-  /// </summary>
-  public delegate void AdditionalLogDelegate( object sender, string s );
-
-  /// <summary>
   /// A class to manage writing/reading of log file.
   /// </summary>
   public class LogFileManager : IDisposable

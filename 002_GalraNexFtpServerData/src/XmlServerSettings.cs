@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using GalraNex.FTP;
 
 namespace GalraNex.FtpServer.Data
 {
