@@ -53,8 +53,9 @@ namespace GalraNex.FtpServer.Ftp
 		private string CombineWithin(string basePath, string name)
 		{
 			string combined = basePath + name;
-			string baseFull = IncludeTrailingPathDelimiter(Path.GetFullPath(basePath));
-			string full = IncludeTrailingPathDelimiter(Path.GetFullPath(combined));
+			// GetFullPath may give forward slashes (Mono), so both sides are compared with backslashes.
+			string baseFull = IncludeTrailingPathDelimiter(Path.GetFullPath(basePath).Replace('/', '\\'));
+			string full = IncludeTrailingPathDelimiter(Path.GetFullPath(combined).Replace('/', '\\'));
 			if (!full.StartsWith(baseFull, System.StringComparison.OrdinalIgnoreCase))
 				throw new IOException("Invalid path");
 			return combined;
