@@ -2,8 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using GalraNex.FtpServer.Data;
@@ -33,6 +37,8 @@ namespace GalraNex.FtpServer.Ftp
 		UserRecord user = null;
 		DirectoryStack dirStack = null;
 		TransferType transferType = TransferType.ASCII;
+		X509Certificate2 certificate = null;
+		bool protectData = false;
 		TcpListener pasvListener = null;
 		int pasvPort = -1;
 		IPEndPoint activeEndPoint = null;
@@ -150,7 +156,7 @@ namespace GalraNex.FtpServer.Ftp
 			if (serverOptions.LogFtpCommands)
 				AddToLog(command == "PASS" && serverOptions.HidePasswords ? "PASS ***" : line);
 
-			if (user == null && Array.IndexOf(new[] { "USER", "PASS", "QUIT", "NOOP", "SYST", "FEAT" }, command) < 0)
+			if (user == null && Array.IndexOf(new[] { "USER", "PASS", "QUIT", "NOOP", "SYST", "FEAT", "AUTH", "PBSZ", "PROT" }, command) < 0)
 			{
 				Reply("530 Please login with USER and PASS.");
 				return true;
@@ -176,7 +182,10 @@ namespace GalraNex.FtpServer.Ftp
 						Reply(serverOptions.SystemType == 1 ? "215 Windows_NT" : "215 UNIX Type: L8");
 						break;
 					case "FEAT":
-						ReplyLines(211, new[] { "Features:", " EPRT", " EPSV", " PASV", "End" });
+						List<string> features = new List<string> { "Features:", " EPRT", " EPSV", " PASV", " SITE" };
+						if (serverOptions.AllowTls) features.AddRange(new[] { " AUTH TLS", " PBSZ", " PROT" });
+						features.Add("End");
+						ReplyLines(211, features);
 						break;
 					case "TYPE":
 						string type = arg.Trim().ToUpperInvariant();
@@ -228,6 +237,24 @@ namespace GalraNex.FtpServer.Ftp
 					case "STOR":
 					case "APPE":
 						Store(arg, command == "APPE");
+						break;
+					case "AUTH":
+						return StartTls(arg);
+					case "PBSZ":
+						Reply(certificate == null ? "503 AUTH first." : "200 PBSZ=0");
+						break;
+					case "PROT":
+						string level = arg.Trim().ToUpperInvariant();
+						if (certificate == null) Reply("503 AUTH first.");
+						else if (level != "P" && level != "C") Reply("504 Protection level not supported.");
+						else
+						{
+							protectData = level == "P";
+							Reply("200 Protection level set to " + level + ".");
+						}
+						break;
+					case "SITE":
+						Site(arg);
 						break;
 					case "DELE":
 						string file = dirStack.MakeFileName(arg);
@@ -327,6 +354,154 @@ namespace GalraNex.FtpServer.Ftp
 			}
 			Reply("530 Login incorrect.");
 			return true;
+		}
+
+		SslProtocols TlsProtocols()
+		{
+			SslProtocols protocols = SslProtocols.None;
+			if (serverOptions.UseTls10) protocols |= SslProtocols.Tls;
+			if (serverOptions.UseTls11) protocols |= SslProtocols.Tls11;
+			if (serverOptions.UseTls12) protocols |= SslProtocols.Tls12;
+			return protocols;
+		}
+
+		/// <summary>
+		/// The PKCS#12 file CertFileName, or with no file name the local machine's certificate
+		/// whose serial number is CertSerialNumber; null when there is none.
+		/// </summary>
+		X509Certificate2 LoadCertificate()
+		{
+			try
+			{
+				if (serverOptions.CertFileName != "")
+					return new X509Certificate2(serverOptions.CertFileName, serverOptions.CertFilePassword);
+				X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+				store.Open(OpenFlags.ReadOnly);
+				try
+				{
+					X509Certificate2Collection found = store.Certificates.Find(X509FindType.FindBySerialNumber, serverOptions.CertSerialNumber, false);
+					return found.Count > 0 ? found[0] : null;
+				}
+				finally
+				{
+					store.Close();
+				}
+			}
+			catch (Exception ex)
+			{
+				AddToLog("Certificate not loaded: " + ex.Message);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// AUTH TLS: the control connection becomes an SslStream; false when the handshake fails.
+		/// </summary>
+		bool StartTls(string mechanism)
+		{
+			string name = mechanism.Trim().ToUpperInvariant();
+			if (!serverOptions.AllowTls || (name != "TLS" && name != "SSL"))
+			{
+				Reply("502 AUTH " + mechanism + " not supported.");
+				return true;
+			}
+			X509Certificate2 cert = LoadCertificate();
+			if (cert == null)
+			{
+				Reply("534 No server certificate.");
+				return true;
+			}
+			Reply("234 AUTH " + name + " successful.");
+			StateObject state = new StateObject(new SslStream(controlStream, false));
+			ManualResetEvent done = new ManualResetEvent(false);
+			state.aStream.BeginAuthenticateAsServer(cert, false, TlsProtocols(), false, ar =>
+			{
+				StateObject st = (StateObject)ar.AsyncState;
+				try { st.aStream.EndAuthenticateAsServer(ar); }
+				catch (Exception ex) { st.ex = ex; }
+				done.Set();
+			}, state);
+			if (!done.WaitOne(TimeSpan.FromMinutes(1))) state.ex = new TimeoutException("TLS handshake timed out");
+			if (state.ex != null)
+			{
+				AddToLog("TLS handshake failed: " + state.ex.Message);
+				return false;
+			}
+			certificate = cert;
+			controlStream = state.aStream;
+			reader = new StreamReader(controlStream, Encoding.UTF8);
+			AddToLog("TLS session established: " + state.aStream.SslProtocol);
+			return true;
+		}
+
+		/// <summary>
+		/// SITE DOS, ZIP, UNZIP and COPY, each behind its right.
+		/// </summary>
+		void Site(string arg)
+		{
+			int space = arg.IndexOf(' ');
+			string command = (space < 0 ? arg : arg.Substring(0, space)).ToUpperInvariant();
+			string rest = space < 0 ? "" : arg.Substring(space + 1).Trim();
+			int split = rest.IndexOf(' ');
+			string first = split < 0 ? rest : rest.Substring(0, split);
+			string second = split < 0 ? "" : rest.Substring(split + 1).Trim();
+			string folder = dirStack.GetCurrentPhysicalPath();
+			bool allowed = command == "DOS" ? user.CanSiteDos : command == "COPY" ? user.CanSiteCopy : user.CanSiteZip;
+			if (Array.IndexOf(new[] { "DOS", "ZIP", "UNZIP", "COPY" }, command) < 0)
+			{
+				Reply("502 SITE " + command + " not implemented.");
+				return;
+			}
+			if (!allowed)
+			{
+				Refuse();
+				return;
+			}
+			try
+			{
+				switch (command)
+				{
+					case "DOS":
+						System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo("cmd.exe", "/c " + rest)
+						{
+							WorkingDirectory = Path.GetFullPath(folder),
+							UseShellExecute = false,
+							RedirectStandardOutput = true,
+							RedirectStandardError = true
+						};
+						using (System.Diagnostics.Process process = System.Diagnostics.Process.Start(psi))
+						{
+							string error = process.StandardError.ReadToEndAsync().Result;
+							string output = process.StandardOutput.ReadToEnd() + error;
+							process.WaitForExit();
+							List<string> lines = new List<string>(output.Replace("\r\n", "\n").TrimEnd('\n').Split('\n'));
+							lines.Add("SITE DOS command done.");
+							ReplyLines(200, lines);
+						}
+						break;
+					case "ZIP":
+						string archive = dirStack.MakeFileName(first);
+						string source = dirStack.MakeFileName(second);
+						if (Directory.Exists(source)) ZipFile.CreateFromDirectory(source, archive);
+						else
+							using (ZipArchive zip = ZipFile.Open(archive, ZipArchiveMode.Create))
+								zip.CreateEntryFromFile(source, Path.GetFileName(source));
+						Reply("200 " + first + " created.");
+						break;
+					case "UNZIP":
+						ZipFile.ExtractToDirectory(dirStack.MakeFileName(first), folder);
+						Reply("200 " + first + " extracted.");
+						break;
+					case "COPY":
+						File.Copy(dirStack.MakeFileName(first), dirStack.MakeFileName(second));
+						Reply("200 " + first + " copied to " + second + ".");
+						break;
+				}
+			}
+			catch (Exception ex)
+			{
+				Reply("550 " + ex.Message);
+			}
 		}
 
 		void Refuse()
@@ -430,7 +605,11 @@ namespace GalraNex.FtpServer.Ftp
 				socket.Connect(activeEndPoint);
 			}
 			else throw new SocketException((int)SocketError.NotConnected);
-			return new NetworkStream(socket, true);
+			Stream stream = new NetworkStream(socket, true);
+			if (!protectData) return stream;
+			SslStream ssl = new SslStream(stream, false);
+			ssl.AuthenticateAsServer(certificate, false, TlsProtocols(), false);
+			return ssl;
 		}
 
 		/// <summary>
