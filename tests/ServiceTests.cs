@@ -17,11 +17,10 @@ namespace GalraNex.FtpServer.Tests
         /// <summary>
         /// RalvaZo's FtpServerService, started and stopped as the service host does, serves a user.
         /// </summary>
-        static string RunService(IServerOptions options, string parameter, IUsers users)
+        public static string RunService(IServerOptions options, string parameter, IUsers users)
         {
             options.Port = FtpTestClient.FreePort();
             options.IpHome = "127.0.0.1";
-            options.LogToScreen = false;
             options.Update(parameter);
             users.InsertUserRecord(new UserRecord { UserName = "bob", Password = "pw", HomeDirectory = DataFolder.Path });
             ServiceBase service = (ServiceBase)Activator.CreateInstance(typeof(RalvaZo.MyServiceInstaller).Assembly.GetType("RalvaZo.FtpServerService"));

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using GalraNex.FtpServer.Data;
 using System.IO;
-using Galranex.Internet;
 using Microsoft.Win32;
 
 namespace FtpServerUI
@@ -13,8 +12,8 @@ namespace FtpServerUI
 		{
 		}
 
-		AddToImportLogDelegate onAddToLog = null;
-		public AddToImportLogDelegate OnAddToLog
+		AdditionalLogDelegate onAddToLog = null;
+		public AdditionalLogDelegate OnAddToLog
 		{
 			get
 			{ return onAddToLog; }
