@@ -28,15 +28,16 @@ namespace GalraNex.FtpServer.Tests
 
         static Timer boxTimer;
         static List<string> boxTexts;
-        static DialogResult boxAnswer;
+        static DialogResult[] boxAnswers;
 
         /// <summary>
-        /// From now on answers every message box with the answer, and collects their texts.
+        /// From now on answers the message boxes with the answers in turn, the last one from then on,
+        /// and collects their texts.
         /// </summary>
-        static List<string> AnswerMessageBoxes(DialogResult answer)
+        public static List<string> AnswerMessageBoxes(params DialogResult[] answers)
         {
             boxTexts = new List<string>();
-            boxAnswer = answer;
+            boxAnswers = answers;
             if (boxTimer == null)
             {
                 boxTimer = new Timer { Interval = 50 };
@@ -45,7 +46,7 @@ namespace GalraNex.FtpServer.Tests
                     foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
                     {
                         boxTexts.Add(Field<string>(box, "msgbox_text"));
-                        box.DialogResult = boxAnswer;
+                        box.DialogResult = boxAnswers[Math.Min(boxTexts.Count, boxAnswers.Length) - 1];
                     }
                 };
                 boxTimer.Start();
