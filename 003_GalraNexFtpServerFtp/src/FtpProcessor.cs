@@ -43,6 +43,7 @@ namespace GalraNex.FtpServer.Ftp
 		int pasvPort = -1;
 		IPEndPoint activeEndPoint = null;
 		string renameFrom = null;
+		string connString = "";
 		AutoLockout lockout = null;
 		LockoutOptionsRecord lockoutOptions = null;
 
@@ -88,7 +89,7 @@ namespace GalraNex.FtpServer.Ftp
 				clientAddress = FtpListener.GetPeer(controlSocket);
 				controlStream = new NetworkStream(controlSocket, true);
 				reader = new StreamReader(controlStream, Encoding.UTF8);
-				string connString = serverSettings.ConnectionString;
+				connString = serverSettings.ConnectionString;
 				if (connString != "")
 				{
 					lockoutOptions = new LockoutOptionsRecord(serverSettings.SqLite);
@@ -150,9 +151,8 @@ namespace GalraNex.FtpServer.Ftp
 		/// </summary>
 		bool ProcessCommand(string line)
 		{
-			int space = line.IndexOf(' ');
-			string command = (space < 0 ? line : line.Substring(0, space)).ToUpperInvariant();
-			string arg = space < 0 ? "" : line.Substring(space + 1);
+			string arg;
+			string command = SplitAtSpace(line, out arg).ToUpperInvariant();
 			if (serverOptions.LogFtpCommands)
 				AddToLog(command == "PASS" && serverOptions.HidePasswords ? "PASS ***" : line);
 
@@ -327,7 +327,6 @@ namespace GalraNex.FtpServer.Ftp
 
 		bool Login(string password)
 		{
-			string connString = serverSettings.ConnectionString;
 			if (userName != "" && users.PasswordOK(userName, password))
 			{
 				UserRecord rec = users.GetUserRecord(userName);
@@ -439,12 +438,11 @@ namespace GalraNex.FtpServer.Ftp
 		/// </summary>
 		void Site(string arg)
 		{
-			int space = arg.IndexOf(' ');
-			string command = (space < 0 ? arg : arg.Substring(0, space)).ToUpperInvariant();
-			string rest = space < 0 ? "" : arg.Substring(space + 1).Trim();
-			int split = rest.IndexOf(' ');
-			string first = split < 0 ? rest : rest.Substring(0, split);
-			string second = split < 0 ? "" : rest.Substring(split + 1).Trim();
+			string rest, second;
+			string command = SplitAtSpace(arg, out rest).ToUpperInvariant();
+			rest = rest.Trim();
+			string first = SplitAtSpace(rest, out second);
+			second = second.Trim();
 			string folder = dirStack.GetCurrentPhysicalPath();
 			bool allowed = command == "DOS" ? user.CanSiteDos : command == "COPY" ? user.CanSiteCopy : user.CanSiteZip;
 			if (Array.IndexOf(new[] { "DOS", "ZIP", "UNZIP", "COPY" }, command) < 0)
@@ -504,6 +502,16 @@ namespace GalraNex.FtpServer.Ftp
 			}
 		}
 
+		/// <summary>
+		/// The text up to its first space; the rest after that space goes to tail ("" with none).
+		/// </summary>
+		static string SplitAtSpace(string text, out string tail)
+		{
+			int space = text.IndexOf(' ');
+			tail = space < 0 ? "" : text.Substring(space + 1);
+			return space < 0 ? text : text.Substring(0, space);
+		}
+
 		void Refuse()
 		{
 			Reply("550 Permission denied.");
@@ -520,9 +528,17 @@ namespace GalraNex.FtpServer.Ftp
 		/// </summary>
 		UserRecord Rights(string folder)
 		{
-			FolderRights record = new FolderRightsList(folder.TrimEnd('\\', '/')).GetRecord(user.UserName);
+			FolderRights record = FolderRecord(folder);
 			if (record == null) return user;
 			return new UserRecord { UserName = user.UserName, CanRead = record.CanRead, CanWrite = record.CanWrite, CanList = record.CanList, CanDelete = record.CanDelete };
+		}
+
+		/// <summary>
+		/// The user's record in the folder's _userRights.xml; null when there is none.
+		/// </summary>
+		FolderRights FolderRecord(string folder)
+		{
+			return new FolderRightsList(folder.TrimEnd('\\', '/')).GetRecord(user.UserName);
 		}
 
 		void ChangeDirectory(string directory)
@@ -654,7 +670,7 @@ namespace GalraNex.FtpServer.Ftp
 				bool isDir = item is DirectoryInfo;
 				if (isDir)
 				{
-					FolderRights rights = new FolderRightsList(item.FullName.TrimEnd('\\', '/')).GetRecord(user.UserName);
+					FolderRights rights = FolderRecord(item.FullName);
 					if (rights != null && rights.Hidden) continue;
 				}
 				if (namesOnly) sb.Append(item.Name);
