@@ -18,13 +18,20 @@ namespace GalraNex.FtpServer.Tests
     {
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 
-        static void Set(Form form, string control, string text) => Field<Control>(form, control).Text = text;
-
-        static void Click(Form form, string button)
+        /// <summary>
+        /// Changes a control as a user does, and leaves it: leaving validates it, which pushes its bound value.
+        /// </summary>
+        static void Edit<T>(Form form, string control, Action<T> change) where T : Control
         {
-            form.ValidateChildren();
-            Field<Button>(form, button).PerformClick();
+            T c = Field<T>(form, control);
+            change(c);
+            foreach (Binding binding in c.DataBindings)
+                binding.WriteValue();
         }
+
+        static void Set(Form form, string control, string text) => Edit<Control>(form, control, c => c.Text = text);
+
+        static void Click(Form form, string button) => Field<Button>(form, button).PerformClick();
 
         static Timer boxTimer;
         static List<string> boxTexts;
@@ -76,9 +83,11 @@ namespace GalraNex.FtpServer.Tests
             Click(add, "okButton");
             Set(add, "homeDirectoryTextBox", expectHome);
             Click(add, "okButton");
+            Edit<ComboBox>(add, "groupComboBox", c => c.SelectedItem = "Power Users");
             Set(add, "passwordTextBox", "pw");
             Click(add, "okButton");
             Assert.Equal(DialogResult.OK, add.DialogResult);
+            Assert.True(users.GetUserRecord("ann").CanWrite && users.GetUserRecord("ann").CanDelete);
             EditUserForm again = new EditUserForm("", users, groups);
             again.Show();
             Set(again, "userNameTextBox", "ANN");
@@ -90,7 +99,7 @@ namespace GalraNex.FtpServer.Tests
 
             EditUserForm edit = new EditUserForm("ann", users, groups);
             edit.Show();
-            Field<ComboBox>(edit, "groupComboBox").SelectedItem = "Administrators";
+            Edit<ComboBox>(edit, "groupComboBox", c => c.SelectedItem = "Administrators");
             Assert.True(Field<CheckBox>(edit, "canSiteDosCheckBox").Checked);
             Assert.False(Field<GroupBox>(edit, "rightsGroupBox").Enabled);
             Click(edit, "okButton");
@@ -121,12 +130,12 @@ namespace GalraNex.FtpServer.Tests
             List<string> messages = AnswerMessageBoxes(DialogResult.OK);
             OptionsForm form = new OptionsForm();
             form.Show();
-            Field<CheckBox>(form, "usePortRangesCheckBox").Checked = true;
-            Field<NumericUpDown>(form, "portNumericUpDown").Value = 2121;
-            Field<NumericUpDown>(form, "lowPortNumericUpDown").Value = 6000;
+            Edit<CheckBox>(form, "usePortRangesCheckBox", c => c.Checked = true);
+            Edit<NumericUpDown>(form, "portNumericUpDown", c => c.Value = 2121);
+            Edit<NumericUpDown>(form, "lowPortNumericUpDown", c => c.Value = 6000);
             Click(form, "okButton");
             Assert.Equal(new[] { "Low port cannot be larger than high port" }, messages);
-            Field<NumericUpDown>(form, "highPortNumericUpDown").Value = 6010;
+            Edit<NumericUpDown>(form, "highPortNumericUpDown", c => c.Value = 6010);
             Click(form, "okButton");
             Assert.Equal(DialogResult.OK, form.DialogResult);
             IServerOptions saved = connString == "" ? (IServerOptions)new XmlServerOptions() : new ServerOptions(true);

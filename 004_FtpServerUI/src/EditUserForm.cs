@@ -117,7 +117,9 @@ namespace FtpServerUI
 				//---- validate the records ------>>>
 				bool updateRecord = !userNameTextBox.Enabled;
 				// Pushes pending edits from the bound controls into userRecord, so the checks and
-				// the save below see what the user last typed.
+				// the save below see what the dialog shows. Validating the controls pushes them,
+				// the rights a group set in code included; EndEdit alone does not everywhere.
+				ValidateChildren();
 				userRecordBindingSource.EndEdit();
 
 				if (userNameTextBox.Text == "")
