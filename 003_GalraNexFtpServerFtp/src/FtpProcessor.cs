@@ -643,7 +643,10 @@ namespace GalraNex.FtpServer.Ftp
 			string name = arg.Trim();
 			// Options such as "-la" are passed over.
 			while (name.StartsWith("-"))
-				name = name.IndexOf(' ') < 0 ? "" : name.Substring(name.IndexOf(' ') + 1).TrimStart();
+			{
+				SplitAtSpace(name, out name);
+				name = name.TrimStart();
+			}
 			string folder = name == "" ? dirStack.GetCurrentPhysicalPath() : dirStack.MakeDirectoryName(name);
 			if (!Directory.Exists(folder))
 			{
