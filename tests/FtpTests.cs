@@ -127,6 +127,11 @@ namespace GalraNex.FtpServer.Tests
                     Assert.Contains("User bob logged in", log);
                     Assert.Matches(@"\[FTP 000000 \d\d-\d\d-\d\d \d\d:\d\d:\d\d\] PASS \*\*\*", log);
                     Assert.DoesNotContain("PASS pw", log);
+                    // A client that resets at once leaves the server accepting the next one.
+                    using (System.Net.Sockets.TcpClient dropped = new System.Net.Sockets.TcpClient { LingerState = new System.Net.Sockets.LingerOption(true, 0) })
+                        dropped.Connect("127.0.0.1", server.Port);
+                    using (FtpTestClient client = server.Connect())
+                        Assert.StartsWith("220", client.Greeting);
                 }
             }
         }
@@ -266,6 +271,8 @@ namespace GalraNex.FtpServer.Tests
                     client.Login("bob", "pw");
                     Assert.Equal(new[] { "docs", "report.txt" }, SortedLines(client.Transfer("NLST")));
                     Assert.Equal("report", client.Transfer("RETR report.txt"));
+                    Assert.StartsWith("226", client.Transfer("STOR new.txt", "new"));
+                    Assert.Equal(new[] { "new", "report" }, new[] { File.ReadAllText(Home + "/new.txt"), File.ReadAllText(elsewhere + "/report.txt") });
                     Assert.StartsWith("250", client.Send("CWD docs"));
                     Assert.Equal("inside", client.Transfer("RETR inside.txt"));
                 }

@@ -198,7 +198,7 @@ namespace GalraNex.FtpServer.Ftp
 				filePath = CombineWithin(GetCurrentPhysicalPath(), fileName);
 			}
 			// If the file is missing, the first shortcut in that folder whose target file exists
-			// replaces it, whatever that target's name.
+			// and has the requested name replaces it.
 			if (!File.Exists(filePath))
 			{
 				string[] links = Directory.GetFileSystemEntries(Path.GetDirectoryName(filePath), "*.lnk");
@@ -212,7 +212,7 @@ namespace GalraNex.FtpServer.Ftp
 						string fileName1 = links[i];
 						ShellShortcut sh = new ShellShortcut(fileName1);
 						shortcutPath = sh.Path;
-						found = File.Exists(shortcutPath);
+						found = File.Exists(shortcutPath) && string.Compare(Path.GetFileName(shortcutPath), Path.GetFileName(filePath), true) == 0;
 						if (!found) i++;
 					} while (!found && i < links.Length);
 					if (found)

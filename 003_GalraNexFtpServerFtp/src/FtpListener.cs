@@ -47,14 +47,23 @@ namespace GalraNex.FtpServer.Ftp
 				while (true)
 				{
 					Socket s = listener.AcceptSocket();
-					AddToLog(string.Format("[FTP {0:d6} {1}] Received connection from {2}", connectionID,
-						System.DateTime.Now.ToString("dd-MM-yy HH:mm:ss"), GetPeer(s)));
-					FtpProcessor ftpProc = new FtpProcessor(s, serverSettings, serverOptions, users, connectionID, portStack);
-					ftpProc.WriteToLog = WriteToLog;
-					// Threads are foreground threads, so open sessions keep the process alive
-					// after the listener stops.
-					Thread thr = new Thread(new ThreadStart(ftpProc.RunTheServer));
-					thr.Start();
+					try
+					{
+						AddToLog(string.Format("[FTP {0:d6} {1}] Received connection from {2}", connectionID,
+							System.DateTime.Now.ToString("dd-MM-yy HH:mm:ss"), GetPeer(s)));
+						FtpProcessor ftpProc = new FtpProcessor(s, serverSettings, serverOptions, users, connectionID, portStack);
+						ftpProc.WriteToLog = WriteToLog;
+						// Threads are foreground threads, so open sessions keep the process alive
+						// after the listener stops.
+						Thread thr = new Thread(new ThreadStart(ftpProc.RunTheServer));
+						thr.Start();
+					}
+					catch
+					{
+						// A failure with one client, such as reading the peer of a socket reset
+						// before it was accepted, closes only that socket; the loop goes on.
+						s.Close();
+					}
 					connectionID++;
 				}
 			}
