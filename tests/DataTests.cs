@@ -59,6 +59,7 @@ namespace GalraNex.FtpServer.Tests
         {
             using (new DataFolder())
             {
+                Directory.Delete(DataFolder.Path);
                 UserStoreJobs(new XmlUsers());
                 File.WriteAllText(DataFolder.Path + "/Users.xml", "<UserRecords><Item><UserName>old</UserName><Password>_clear_pw</Password></Item>" +
                     "<Item><UserName>anonymous</UserName><Disabled>True</Disabled></Item></UserRecords>");

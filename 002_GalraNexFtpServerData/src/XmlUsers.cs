@@ -248,6 +248,8 @@ namespace GalraNex.FtpServer.Data
 
         void Save()
         {
+            // The data folder may not exist yet when the first user is stored.
+            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
             settings.IndentChars = "    ";
