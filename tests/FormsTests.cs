@@ -86,6 +86,8 @@ namespace GalraNex.FtpServer.Tests
             Edit<ComboBox>(add, "groupComboBox", c => c.SelectedItem = "Power Users");
             Set(add, "passwordTextBox", "pw");
             Click(add, "okButton");
+            Set(add, "confirmPasswordTextBox", "pw");
+            Click(add, "okButton");
             Assert.Equal(DialogResult.OK, add.DialogResult);
             Assert.True(users.GetUserRecord("ann").CanWrite && users.GetUserRecord("ann").CanDelete);
             EditUserForm again = new EditUserForm("", users, groups);
@@ -93,9 +95,10 @@ namespace GalraNex.FtpServer.Tests
             Set(again, "userNameTextBox", "ANN");
             Set(again, "homeDirectoryTextBox", expectHome);
             Set(again, "passwordTextBox", "x");
+            Set(again, "confirmPasswordTextBox", "x");
             Click(again, "okButton");
             Assert.Equal(new[] { "Please specify the user name", "Please specify home directory", "Home directory does not exist",
-                "Please specify a password", "User \"ANN\" already exists" }, messages);
+                "Please specify a password", "Password and confirm password do not match", "User \"ANN\" already exists" }, messages);
 
             EditUserForm edit = new EditUserForm("ann", users, groups);
             edit.Show();

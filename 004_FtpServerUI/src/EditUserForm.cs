@@ -140,16 +140,18 @@ namespace FtpServerUI
 				}
 
 
+				// An empty password skips the match check: editing keeps the old one, and adding
+				// refuses it below unless the user is anonymous. A non-empty one must equal the
+				// confirmation exactly.
+				if (passwordTextBox.Text != "" && string.Compare(passwordTextBox.Text, confirmPasswordTextBox.Text) != 0)
+				{
+					passwordTextBox.Focus();
+					throw new Exception("Password and confirm password do not match");
+				}
+
 				//---------- update the user name ------->>>
 				if (updateRecord)
 				{
-					// When editing, an empty password skips the match check. A non-empty one must
-					// equal the confirmation exactly.
-					if (passwordTextBox.Text != "" && string.Compare(passwordTextBox.Text, confirmPasswordTextBox.Text) != 0)
-					{
-						passwordTextBox.Focus();
-						throw new Exception("Password and confirm password do not match");
-					}
 					users.UpdateUserRecord(userRecord);
 				}
 				else
