@@ -273,6 +273,8 @@ namespace GalraNex.FtpServer.Tests
                     Assert.Equal("report", client.Transfer("RETR report.txt"));
                     Assert.StartsWith("226", client.Transfer("STOR new.txt", "new"));
                     Assert.Equal(new[] { "new", "report" }, new[] { File.ReadAllText(Home + "/new.txt"), File.ReadAllText(elsewhere + "/report.txt") });
+                    WriteShortcut(Home + "/gone.lnk", elsewhere + "/gone");
+                    Assert.StartsWith("550", client.Send("CWD gone"));
                     Assert.StartsWith("250", client.Send("CWD docs"));
                     Assert.Equal("inside", client.Transfer("RETR inside.txt"));
                 }

@@ -131,10 +131,9 @@ namespace GalraNex.FtpServer.Ftp
 									string fileName = shortcuts[i];
 									ShellShortcut sh = new ShellShortcut(fileName);
 									shortcutPath = sh.Path;
-									FileInfo fi = new FileInfo(shortcutPath);
-									// Only shortcuts that point to folders are considered here;
-									// file targets are skipped.
-									if (((int)(fi.Attributes) & (int)FileAttributes.Directory) > 0)
+									// Only shortcuts that point to existing folders are considered
+									// here; file targets and missing ones are skipped.
+									if (Directory.Exists(shortcutPath))
 									{
 										string linkName = Path.GetFileName(shortcutPath);
 										found = (string.Compare(linkName, strDir, true) == 0);
