@@ -29,20 +29,20 @@ namespace FtpServerUI
 		{
 			// The machine-wide key is checked first, and the current user's key is used only when
 			// it is missing.
-			RegistryKey pKey = Registry.LocalMachine.OpenSubKey(root, false);
-			if (pKey == null)
+			RegistryKey key = Registry.LocalMachine.OpenSubKey(root, false);
+			if (key == null)
 			{
-				pKey = Registry.CurrentUser.OpenSubKey(root, false);
+				key = Registry.CurrentUser.OpenSubKey(root, false);
 			}
-			if (pKey != null)
+			if (key != null)
 			{
 				try
 				{
-					return pKey.GetValue("Program Path", "").ToString();
+					return key.GetValue("Program Path", "").ToString();
 				}
 				finally
 				{
-					pKey.Close();
+					key.Close();
 				}
 			}
 			else
@@ -84,19 +84,19 @@ namespace FtpServerUI
 				userInfo = new GalraNex.FtpServer.Data.Users(settings.ConnectionString, settings.SqLite);
 			}
 
-			FileStream pUsers = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read);
+			FileStream userFile = new FileStream(fileName, System.IO.FileMode.Open, FileAccess.Read);
 
 			try
 			{
-				int NumRead = 0;
+				int numRead = 0;
 				do
 				{
 					byte[] buffer = new byte[1049+1];
 					// Only a full 1050-byte read counts as a record. A shorter read, including a
 					// trailing partial record, ends the import.
-					NumRead = pUsers.Read(buffer,0, 1050);
+					numRead = userFile.Read(buffer,0, 1050);
 					{
-						if (NumRead == 1050)
+						if (numRead == 1050)
 						{
 							UserRecord u = ProcessBytes(buffer);
 							AddToLog(string.Format("Importing user {0}, Home Dir {1}", 
@@ -116,11 +116,11 @@ namespace FtpServerUI
 						}
 					}
 				}
-				while (NumRead == 1050);
+				while (numRead == 1050);
 			}
 			finally
 			{
-				pUsers.Close();
+				userFile.Close();
 			}
 		}
 

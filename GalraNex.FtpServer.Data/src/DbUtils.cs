@@ -19,16 +19,16 @@ namespace GalraNex.FtpServer.Data
 
     public static void CreateFtpServerDataDb( string connString, string rootFolder, string dataFolder )
     {
-      string cstrM = connString;
-      SqlConnectionStringBuilder scsbGlob = new SqlConnectionStringBuilder( connString );
-      if( scsbGlob.InitialCatalog != "" ) {
-        scsbGlob.InitialCatalog = string.Empty;
-        cstrM = scsbGlob.ToString();
+      string masterConnString = connString;
+      SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder( connString );
+      if( builder.InitialCatalog != "" ) {
+        builder.InitialCatalog = string.Empty;
+        masterConnString = builder.ToString();
       }
 
       string mdfFile = dataFolder + @"\FtpServerData.mdf";
       string ldfFile = dataFolder + @"\FtpServerData_log.ldf";
-      SqlConnection cn = new SqlConnection( cstrM );
+      SqlConnection cn = new SqlConnection( masterConnString );
       cn.Open();
       try {
         SqlCommand cmd = new SqlCommand();
@@ -193,10 +193,10 @@ namespace GalraNex.FtpServer.Data
 
     public static void DropFtpServerDataDb( string connString )
     {
-      SqlConnectionStringBuilder scsbGlob = new SqlConnectionStringBuilder( connString );
-      scsbGlob.InitialCatalog = "";
+      SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder( connString );
+      builder.InitialCatalog = "";
 
-      SqlConnection cn = new SqlConnection( scsbGlob.ToString() );
+      SqlConnection cn = new SqlConnection( builder.ToString() );
       cn.Open();
       try {
         string cmdText = "DROP DATABASE FtpServerData";

@@ -5,12 +5,12 @@ namespace GalraNex.FtpServer.Data
 {
   internal class EncDec
   {
-    private const string ttkey = "REPLACE_WITH_ENCRYPTION_KEY";
+    private const string key = "REPLACE_WITH_ENCRYPTION_KEY";
 
     public static string Decrypt(string s)
     {
       byte[] encData = Convert.FromBase64String(s);
-      byte[] keyData = Encoding.ASCII.GetBytes(ttkey);
+      byte[] keyData = Encoding.ASCII.GetBytes(key);
       int len = encData.Length;
       if (keyData.Length < len) len = keyData.Length;
 
@@ -22,7 +22,7 @@ namespace GalraNex.FtpServer.Data
     public static string Encrypt(string s)
     {
       byte[] srcData = Encoding.ASCII.GetBytes(s);
-      byte[] keyData = Encoding.ASCII.GetBytes(ttkey);
+      byte[] keyData = Encoding.ASCII.GetBytes(key);
       int len = srcData.Length;
       if (keyData.Length < len) len = keyData.Length;
 

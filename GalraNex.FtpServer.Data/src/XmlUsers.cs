@@ -46,7 +46,7 @@ namespace GalraNex.FtpServer.Data
             return null;
         }
 
-        private UserRecord GetUserRecord1(string userName)
+        private UserRecord GetUserRecordWithPassword(string userName)
         {
             Load();
 
@@ -116,7 +116,7 @@ namespace GalraNex.FtpServer.Data
 
         public void UpdateUserRecord(UserRecord userRecord)
         {
-            UserRecord rec = GetUserRecord1(userRecord.UserName);
+            UserRecord rec = GetUserRecordWithPassword(userRecord.UserName);
             if (rec == null) throw new Exception("User not found");
 
             if (userRecord.Password != "") rec.Password = Security.HashPassword(userRecord.Password);
@@ -185,7 +185,7 @@ namespace GalraNex.FtpServer.Data
 
         private string GetUserPassword(string userName)
         {
-            UserRecord rec = GetUserRecord1(userName);
+            UserRecord rec = GetUserRecordWithPassword(userName);
             if (rec == null) return null;
             string passw = rec.Password;
 

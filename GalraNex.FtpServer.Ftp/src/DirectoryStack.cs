@@ -70,17 +70,16 @@ namespace GalraNex.FtpServer.Ftp
 		}
 		public string GetCurrentPhysicalPath()
 		{
-			DirItem dirStack = this.Peek();
-			return dirStack.PhysicalPath;
+			return this.Peek().PhysicalPath;
 		}
 		public string GetCurrentServerPath()
 		{
 			string path = "";
 			// Enumeration runs from the top down, so prepending gives root-first order, e.g. root,
 			// "a", "b" yields "/a/b/".
-			foreach (DirItem dirStack in this)
+			foreach (DirItem item in this)
 			{
-				path = dirStack.ServerPath + "/" + path;
+				path = item.ServerPath + "/" + path;
 			}
 			return path;
 		}
@@ -128,8 +127,7 @@ namespace GalraNex.FtpServer.Ftp
 								int i = 0;
 								do
 								{
-									string fileName = shortcuts[i];
-									ShellShortcut sh = new ShellShortcut(fileName);
+									ShellShortcut sh = new ShellShortcut(shortcuts[i]);
 									shortcutPath = sh.Path;
 									// Only shortcuts that point to existing folders are considered
 									// here; file targets and missing ones are skipped.
@@ -148,12 +146,11 @@ namespace GalraNex.FtpServer.Ftp
 							if (!found && this.MustExist)
 								throw new IOException("Directory does not exist");
 						}
-						DirItem dirStack = new DirItem(strDir, newPath);
-						this.Push(dirStack);
+						this.Push(new DirItem(strDir, newPath));
 					}
 					else if (this.Count > 1)
 					{//pop stack
-						DirItem dirStack = this.Pop();
+						this.Pop();
 					}
 				}
 			}
@@ -178,10 +175,7 @@ namespace GalraNex.FtpServer.Ftp
 				DirectoryStack cPath = new DirectoryStack(rootDirectory);
 				cPath.MustExist = MustExist;
 				for (int i = dirs.Length - 1; i >= 0; i--)
-				{
-					DirItem dirStack = dirs[i];
-					cPath.Push(dirStack);
-				}
+					cPath.Push(dirs[i]);
 				for (int i = 0; i < fNames.Length - 1; i++)
 				{
 					string path = fNames[i];
@@ -208,8 +202,7 @@ namespace GalraNex.FtpServer.Ftp
 					string shortcutPath = "";
 					do
 					{
-						string fileName1 = links[i];
-						ShellShortcut sh = new ShellShortcut(fileName1);
+						ShellShortcut sh = new ShellShortcut(links[i]);
 						shortcutPath = sh.Path;
 						found = File.Exists(shortcutPath) && string.Compare(Path.GetFileName(shortcutPath), Path.GetFileName(filePath), true) == 0;
 						if (!found) i++;
@@ -238,10 +231,7 @@ namespace GalraNex.FtpServer.Ftp
 				DirectoryStack cPath = new DirectoryStack(rootDirectory);
 				cPath.MustExist = MustExist;
 				for (int i = dirs.Length - 1; i >= 0; i--)
-				{
-					DirItem dirStack = dirs[i];
-					cPath.Push(dirStack);
-				}
+					cPath.Push(dirs[i]);
 				for (int i = 0; i < dirNames.Length - 1; i++)
 				{
 					string path = dirNames[i];
@@ -249,8 +239,7 @@ namespace GalraNex.FtpServer.Ftp
 						path = "\\";
 					cPath.ChangeDirectory(path);
 				}
-				string path1 = CombineWithin(cPath.GetCurrentPhysicalPath(), dirNames[dirNames.Length - 1]);
-				return IncludeTrailingPathDelimiter(path1);
+				return IncludeTrailingPathDelimiter(CombineWithin(cPath.GetCurrentPhysicalPath(), dirNames[dirNames.Length - 1]));
 			}
 			else
 			{

@@ -413,10 +413,10 @@ namespace GalraNex.FtpServer.Ftp
 			Reply("234 AUTH " + name + " successful.");
 			StateObject state = new StateObject(new SslStream(controlStream, false));
 			ManualResetEvent done = new ManualResetEvent(false);
-			state.aStream.BeginAuthenticateAsServer(cert, false, TlsProtocols(), false, ar =>
+			state.sslStream.BeginAuthenticateAsServer(cert, false, TlsProtocols(), false, ar =>
 			{
 				StateObject st = (StateObject)ar.AsyncState;
-				try { st.aStream.EndAuthenticateAsServer(ar); }
+				try { st.sslStream.EndAuthenticateAsServer(ar); }
 				catch (Exception ex) { st.ex = ex; }
 				done.Set();
 			}, state);
@@ -427,9 +427,9 @@ namespace GalraNex.FtpServer.Ftp
 				return false;
 			}
 			certificate = cert;
-			controlStream = state.aStream;
+			controlStream = state.sslStream;
 			reader = new StreamReader(controlStream, Encoding.UTF8);
-			AddToLog("TLS session established: " + state.aStream.SslProtocol);
+			AddToLog("TLS session established: " + state.sslStream.SslProtocol);
 			return true;
 		}
 

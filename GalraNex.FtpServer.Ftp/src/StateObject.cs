@@ -7,12 +7,12 @@ namespace GalraNex.FtpServer.Ftp
     /// </summary>
     class StateObject
     {
-        public SslStream aStream = null;
+        public SslStream sslStream = null;
         public System.Exception ex = null;
 
         public StateObject(SslStream stream)
         {
-            aStream = stream;
+            sslStream = stream;
         }
     }
 }
