@@ -31,11 +31,11 @@ namespace FtpServerUI
 		private System.Windows.Forms.NumericUpDown quotaNumericUpDown;
 		private System.Windows.Forms.TextBox userNameTextBox;
 		private System.Windows.Forms.TextBox confirmPasswordTextBox;
-		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Label confirmPasswordLabel;
 		private System.Windows.Forms.TextBox passwordTextBox;
 		private System.Windows.Forms.ComboBox groupComboBox;
 		private System.Windows.Forms.TextBox homeDirectoryTextBox;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label groupLabel;
 		private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog;
 		private System.Windows.Forms.CheckBox disabledCheckBox;
 		private BindingSource userRecordBindingSource;
@@ -184,7 +184,7 @@ namespace FtpServerUI
 		}
 		#endregion
 
-		#region AlreadyExits
+		#region AlreadyExists
 		bool AlreadyExists(string userName)
 		{
 			List<string> userNames = users.GetUserNames();
@@ -294,11 +294,11 @@ namespace FtpServerUI
 			this.quotaNumericUpDown = new System.Windows.Forms.NumericUpDown();
 			this.userNameTextBox = new System.Windows.Forms.TextBox();
 			this.confirmPasswordTextBox = new System.Windows.Forms.TextBox();
-			this.label2 = new System.Windows.Forms.Label();
+			this.confirmPasswordLabel = new System.Windows.Forms.Label();
 			this.passwordTextBox = new System.Windows.Forms.TextBox();
 			this.groupComboBox = new System.Windows.Forms.ComboBox();
 			this.homeDirectoryTextBox = new System.Windows.Forms.TextBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.groupLabel = new System.Windows.Forms.Label();
 			this.folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
 			this.disabledCheckBox = new System.Windows.Forms.CheckBox();
 			System.Windows.Forms.Label quotaLabel = new System.Windows.Forms.Label();
@@ -515,14 +515,14 @@ namespace FtpServerUI
 			this.confirmPasswordTextBox.TabIndex = 5;
 			this.confirmPasswordTextBox.UseSystemPasswordChar = true;
 			// 
-			// label2
+			// confirmPasswordLabel
 			// 
-			this.label2.AutoSize = true;
-			this.label2.Location = new System.Drawing.Point(12, 61);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(94, 13);
-			this.label2.TabIndex = 4;
-			this.label2.Text = "Confirm Password:";
+			this.confirmPasswordLabel.AutoSize = true;
+			this.confirmPasswordLabel.Location = new System.Drawing.Point(12, 61);
+			this.confirmPasswordLabel.Name = "confirmPasswordLabel";
+			this.confirmPasswordLabel.Size = new System.Drawing.Size(94, 13);
+			this.confirmPasswordLabel.TabIndex = 4;
+			this.confirmPasswordLabel.Text = "Confirm Password:";
 			// 
 			// passwordTextBox
 			// 
@@ -553,14 +553,14 @@ namespace FtpServerUI
 			this.homeDirectoryTextBox.Size = new System.Drawing.Size(208, 20);
 			this.homeDirectoryTextBox.TabIndex = 7;
 			// 
-			// label1
+			// groupLabel
 			// 
-			this.label1.AutoSize = true;
-			this.label1.Location = new System.Drawing.Point(12, 162);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(39, 13);
-			this.label1.TabIndex = 12;
-			this.label1.Text = "Group:";
+			this.groupLabel.AutoSize = true;
+			this.groupLabel.Location = new System.Drawing.Point(12, 162);
+			this.groupLabel.Name = "groupLabel";
+			this.groupLabel.Size = new System.Drawing.Size(39, 13);
+			this.groupLabel.TabIndex = 12;
+			this.groupLabel.Text = "Group:";
 			// 
 			// folderBrowserDialog
 			// 
@@ -593,12 +593,12 @@ namespace FtpServerUI
 			this.Controls.Add(this.userNameTextBox);
 			this.Controls.Add(this.confirmPasswordTextBox);
 			this.Controls.Add(userNameLabel);
-			this.Controls.Add(this.label2);
+			this.Controls.Add(this.confirmPasswordLabel);
 			this.Controls.Add(this.passwordTextBox);
 			this.Controls.Add(passwordLabel);
 			this.Controls.Add(this.groupComboBox);
 			this.Controls.Add(this.homeDirectoryTextBox);
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.groupLabel);
 			this.Controls.Add(homeDirectoryLabel);
 			this.Controls.Add(this.helpButton);
 			this.Controls.Add(this.cancelButton);

@@ -22,13 +22,13 @@ namespace FtpServerUI
 			this.cancelButton = new System.Windows.Forms.Button();
 			this.helpButton = new System.Windows.Forms.Button();
 			this.generalGroupBox = new System.Windows.Forms.GroupBox();
-			this.numericUpDown1 = new System.Windows.Forms.NumericUpDown();
+			this.bufSizeNumericUpDown = new System.Windows.Forms.NumericUpDown();
 			this.serverOptionsBindingSource = new System.Windows.Forms.BindingSource(this.components);
-			this.label3 = new System.Windows.Forms.Label();
+			this.bufSizeLabel = new System.Windows.Forms.Label();
 			this.greetingTextBox = new System.Windows.Forms.TextBox();
 			this.greetingLabel = new System.Windows.Forms.Label();
 			this.ftpConnectionTimeoutNumericUpDown = new System.Windows.Forms.NumericUpDown();
-			this.label2 = new System.Windows.Forms.Label();
+			this.ftpConnectionTimeoutLabel = new System.Windows.Forms.Label();
 			this.hidePasswordsCheckBox = new System.Windows.Forms.CheckBox();
 			this.ipHomesComboBox = new System.Windows.Forms.ComboBox();
 			this.ipHomeLabel = new System.Windows.Forms.Label();
@@ -37,7 +37,7 @@ namespace FtpServerUI
 			this.portNumericUpDown = new System.Windows.Forms.NumericUpDown();
 			this.portLabel = new System.Windows.Forms.Label();
 			this.systemTypeDropDownList = new System.Windows.Forms.ComboBox();
-			this.sytemTypeLabel = new System.Windows.Forms.Label();
+			this.systemTypeLabel = new System.Windows.Forms.Label();
 			this.portRangesGroupBox = new System.Windows.Forms.GroupBox();
 			this.routerAddressTextBox = new System.Windows.Forms.TextBox();
 			this.routerAddressLabel = new System.Windows.Forms.Label();
@@ -46,11 +46,11 @@ namespace FtpServerUI
 			this.highLabel = new System.Windows.Forms.Label();
 			this.lowLabel = new System.Windows.Forms.Label();
 			this.usePortRangesCheckBox = new System.Windows.Forms.CheckBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.restartNoteLabel = new System.Windows.Forms.Label();
 			this.allowTlsCheckBox = new System.Windows.Forms.CheckBox();
 			this.noCertLabel = new System.Windows.Forms.Label();
 			this.generalGroupBox.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)(this.numericUpDown1)).BeginInit();
+			((System.ComponentModel.ISupportInitialize)(this.bufSizeNumericUpDown)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.serverOptionsBindingSource)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.ftpConnectionTimeoutNumericUpDown)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.portNumericUpDown)).BeginInit();
@@ -93,12 +93,12 @@ namespace FtpServerUI
 			// 
 			this.generalGroupBox.Controls.Add(this.noCertLabel);
 			this.generalGroupBox.Controls.Add(this.allowTlsCheckBox);
-			this.generalGroupBox.Controls.Add(this.numericUpDown1);
-			this.generalGroupBox.Controls.Add(this.label3);
+			this.generalGroupBox.Controls.Add(this.bufSizeNumericUpDown);
+			this.generalGroupBox.Controls.Add(this.bufSizeLabel);
 			this.generalGroupBox.Controls.Add(this.greetingTextBox);
 			this.generalGroupBox.Controls.Add(this.greetingLabel);
 			this.generalGroupBox.Controls.Add(this.ftpConnectionTimeoutNumericUpDown);
-			this.generalGroupBox.Controls.Add(this.label2);
+			this.generalGroupBox.Controls.Add(this.ftpConnectionTimeoutLabel);
 			this.generalGroupBox.Controls.Add(this.hidePasswordsCheckBox);
 			this.generalGroupBox.Controls.Add(this.ipHomesComboBox);
 			this.generalGroupBox.Controls.Add(this.ipHomeLabel);
@@ -107,7 +107,7 @@ namespace FtpServerUI
 			this.generalGroupBox.Controls.Add(this.portNumericUpDown);
 			this.generalGroupBox.Controls.Add(this.portLabel);
 			this.generalGroupBox.Controls.Add(this.systemTypeDropDownList);
-			this.generalGroupBox.Controls.Add(this.sytemTypeLabel);
+			this.generalGroupBox.Controls.Add(this.systemTypeLabel);
 			this.generalGroupBox.Location = new System.Drawing.Point(12, 12);
 			this.generalGroupBox.Name = "generalGroupBox";
 			this.generalGroupBox.Size = new System.Drawing.Size(377, 327);
@@ -115,20 +115,20 @@ namespace FtpServerUI
 			this.generalGroupBox.TabStop = false;
 			this.generalGroupBox.Text = "General";
 			// 
-			// numericUpDown1
+			// bufSizeNumericUpDown
 			// 
-			this.numericUpDown1.DataBindings.Add(new System.Windows.Forms.Binding("Value", this.serverOptionsBindingSource, "BufSize", true));
-			this.numericUpDown1.Location = new System.Drawing.Point(183, 210);
-			this.numericUpDown1.Minimum = new decimal(new int[] {
+			this.bufSizeNumericUpDown.DataBindings.Add(new System.Windows.Forms.Binding("Value", this.serverOptionsBindingSource, "BufSize", true));
+			this.bufSizeNumericUpDown.Location = new System.Drawing.Point(183, 210);
+			this.bufSizeNumericUpDown.Minimum = new decimal(new int[] {
 			1,
 			0,
 			0,
 			0});
-			this.numericUpDown1.Name = "numericUpDown1";
-			this.numericUpDown1.Size = new System.Drawing.Size(75, 20);
-			this.numericUpDown1.TabIndex = 13;
-			this.numericUpDown1.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
-			this.numericUpDown1.Value = new decimal(new int[] {
+			this.bufSizeNumericUpDown.Name = "bufSizeNumericUpDown";
+			this.bufSizeNumericUpDown.Size = new System.Drawing.Size(75, 20);
+			this.bufSizeNumericUpDown.TabIndex = 13;
+			this.bufSizeNumericUpDown.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
+			this.bufSizeNumericUpDown.Value = new decimal(new int[] {
 			1,
 			0,
 			0,
@@ -138,14 +138,14 @@ namespace FtpServerUI
 			// 
 			this.serverOptionsBindingSource.DataSource = typeof(GalraNex.FtpServer.Data.IServerOptions);
 			// 
-			// label3
+			// bufSizeLabel
 			// 
-			this.label3.AutoSize = true;
-			this.label3.Location = new System.Drawing.Point(6, 212);
-			this.label3.Name = "label3";
-			this.label3.Size = new System.Drawing.Size(126, 13);
-			this.label3.TabIndex = 12;
-			this.label3.Text = "Transfer Buffer Size (KB):";
+			this.bufSizeLabel.AutoSize = true;
+			this.bufSizeLabel.Location = new System.Drawing.Point(6, 212);
+			this.bufSizeLabel.Name = "bufSizeLabel";
+			this.bufSizeLabel.Size = new System.Drawing.Size(126, 13);
+			this.bufSizeLabel.TabIndex = 12;
+			this.bufSizeLabel.Text = "Transfer Buffer Size (KB):";
 			// 
 			// greetingTextBox
 			// 
@@ -182,14 +182,14 @@ namespace FtpServerUI
 			this.ftpConnectionTimeoutNumericUpDown.TabIndex = 11;
 			this.ftpConnectionTimeoutNumericUpDown.TextAlign = System.Windows.Forms.HorizontalAlignment.Right;
 			// 
-			// label2
+			// ftpConnectionTimeoutLabel
 			// 
-			this.label2.AutoSize = true;
-			this.label2.Location = new System.Drawing.Point(6, 186);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(153, 13);
-			this.label2.TabIndex = 10;
-			this.label2.Text = "FTP Connection Timeout (min):";
+			this.ftpConnectionTimeoutLabel.AutoSize = true;
+			this.ftpConnectionTimeoutLabel.Location = new System.Drawing.Point(6, 186);
+			this.ftpConnectionTimeoutLabel.Name = "ftpConnectionTimeoutLabel";
+			this.ftpConnectionTimeoutLabel.Size = new System.Drawing.Size(153, 13);
+			this.ftpConnectionTimeoutLabel.TabIndex = 10;
+			this.ftpConnectionTimeoutLabel.Text = "FTP Connection Timeout (min):";
 			// 
 			// hidePasswordsCheckBox
 			// 
@@ -279,14 +279,14 @@ namespace FtpServerUI
 			this.systemTypeDropDownList.Size = new System.Drawing.Size(75, 21);
 			this.systemTypeDropDownList.TabIndex = 1;
 			// 
-			// sytemTypeLabel
+			// systemTypeLabel
 			// 
-			this.sytemTypeLabel.AutoSize = true;
-			this.sytemTypeLabel.Location = new System.Drawing.Point(6, 16);
-			this.sytemTypeLabel.Name = "sytemTypeLabel";
-			this.sytemTypeLabel.Size = new System.Drawing.Size(71, 13);
-			this.sytemTypeLabel.TabIndex = 0;
-			this.sytemTypeLabel.Text = "System Type:";
+			this.systemTypeLabel.AutoSize = true;
+			this.systemTypeLabel.Location = new System.Drawing.Point(6, 16);
+			this.systemTypeLabel.Name = "systemTypeLabel";
+			this.systemTypeLabel.Size = new System.Drawing.Size(71, 13);
+			this.systemTypeLabel.TabIndex = 0;
+			this.systemTypeLabel.Text = "System Type:";
 			// 
 			// portRangesGroupBox
 			// 
@@ -379,14 +379,14 @@ namespace FtpServerUI
 			this.usePortRangesCheckBox.UseVisualStyleBackColor = true;
 			this.usePortRangesCheckBox.CheckedChanged += new System.EventHandler(this.usePortRangesCheckBox_CheckedChanged);
 			// 
-			// label1
+			// restartNoteLabel
 			// 
-			this.label1.AutoSize = true;
-			this.label1.Location = new System.Drawing.Point(12, 489);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(89, 13);
-			this.label1.TabIndex = 2;
-			this.label1.Text = "* - requires restart";
+			this.restartNoteLabel.AutoSize = true;
+			this.restartNoteLabel.Location = new System.Drawing.Point(12, 489);
+			this.restartNoteLabel.Name = "restartNoteLabel";
+			this.restartNoteLabel.Size = new System.Drawing.Size(89, 13);
+			this.restartNoteLabel.TabIndex = 2;
+			this.restartNoteLabel.Text = "* - requires restart";
 			// 
 			// allowTlsCheckBox
 			// 
@@ -415,7 +415,7 @@ namespace FtpServerUI
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(401, 515);
-			this.Controls.Add(this.label1);
+			this.Controls.Add(this.restartNoteLabel);
 			this.Controls.Add(this.portRangesGroupBox);
 			this.Controls.Add(this.generalGroupBox);
 			this.Controls.Add(this.helpButton);
@@ -428,7 +428,7 @@ namespace FtpServerUI
 			this.Load += new System.EventHandler(this.OptionsForm_Load);
 			this.generalGroupBox.ResumeLayout(false);
 			this.generalGroupBox.PerformLayout();
-			((System.ComponentModel.ISupportInitialize)(this.numericUpDown1)).EndInit();
+			((System.ComponentModel.ISupportInitialize)(this.bufSizeNumericUpDown)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.serverOptionsBindingSource)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.ftpConnectionTimeoutNumericUpDown)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.portNumericUpDown)).EndInit();
@@ -454,7 +454,7 @@ namespace FtpServerUI
 		private System.Windows.Forms.NumericUpDown portNumericUpDown;
 		private System.Windows.Forms.Label portLabel;
 		private System.Windows.Forms.ComboBox systemTypeDropDownList;
-		private System.Windows.Forms.Label sytemTypeLabel;
+		private System.Windows.Forms.Label systemTypeLabel;
 		private System.Windows.Forms.GroupBox portRangesGroupBox;
 		private System.Windows.Forms.NumericUpDown highPortNumericUpDown;
 		private System.Windows.Forms.NumericUpDown lowPortNumericUpDown;
@@ -463,14 +463,14 @@ namespace FtpServerUI
 		private System.Windows.Forms.CheckBox usePortRangesCheckBox;
 		private System.Windows.Forms.TextBox routerAddressTextBox;
 		private System.Windows.Forms.Label routerAddressLabel;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label restartNoteLabel;
 		private System.Windows.Forms.NumericUpDown ftpConnectionTimeoutNumericUpDown;
-		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Label ftpConnectionTimeoutLabel;
 		private System.Windows.Forms.CheckBox hidePasswordsCheckBox;
 		private System.Windows.Forms.TextBox greetingTextBox;
 		private System.Windows.Forms.Label greetingLabel;
-		private System.Windows.Forms.NumericUpDown numericUpDown1;
-		private System.Windows.Forms.Label label3;
+		private System.Windows.Forms.NumericUpDown bufSizeNumericUpDown;
+		private System.Windows.Forms.Label bufSizeLabel;
 		private System.Windows.Forms.CheckBox allowTlsCheckBox;
 		private System.Windows.Forms.Label noCertLabel;
 	}
