@@ -91,28 +91,26 @@ namespace FtpServerUI
 				int numRead = 0;
 				do
 				{
-					byte[] buffer = new byte[1049+1];
+					byte[] buffer = new byte[1050];
 					// Only a full 1050-byte read counts as a record. A shorter read, including a
 					// trailing partial record, ends the import.
 					numRead = userFile.Read(buffer,0, 1050);
+					if (numRead == 1050)
 					{
-						if (numRead == 1050)
+						UserRecord u = ProcessBytes(buffer);
+						AddToLog(string.Format("Importing user {0}, Home Dir {1}", 
+							u.UserName, u.HomeDirectory));
+						int rc = userInfo.GetUserRecordNo(u.UserName);
+						// A result of -1 means the name is not in the store. Existing users
+						// are left unchanged.
+						if (rc == -1)
 						{
-							UserRecord u = ProcessBytes(buffer);
-							AddToLog(string.Format("Importing user {0}, Home Dir {1}", 
-								u.UserName, u.HomeDirectory));
-							int rc = userInfo.GetUserRecordNo(u.UserName);
-							// A result of -1 means the name is not in the store. Existing users
-							// are left unchanged.
-							if (rc == -1)
-							{
-								userInfo.InsertUserRecord(u);
-							}
-							else
-							{
-								AddToLog(string.Format("User {0} already exists.  Skipping.", 
-									u.UserName));
-							}
+							userInfo.InsertUserRecord(u);
+						}
+						else
+						{
+							AddToLog(string.Format("User {0} already exists.  Skipping.", 
+								u.UserName));
 						}
 					}
 				}

@@ -63,7 +63,7 @@ namespace FtpServerUI
 		{
 			try
 			{
-				Net.IPAddress ipAddress = Net.IPAddress.Parse(ipString);
+				Net.IPAddress.Parse(ipString);
 				return true;
 			}
 			catch

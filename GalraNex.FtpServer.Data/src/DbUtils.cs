@@ -11,8 +11,8 @@ namespace GalraNex.FtpServer.Data
       string dataFolder )
     {
       connString = string.Format( "Data Source={0}\\FtpServerData.db", dataFolder );
-      string fNameSource = string.Concat( new string[] { rootFolder + @"\_dbtmp\FtpServerData.db" } );
-      string fNameDest = string.Concat( new string[] { dataFolder + @"\FtpServerData.db" } );
+      string fNameSource = rootFolder + @"\_dbtmp\FtpServerData.db";
+      string fNameDest = dataFolder + @"\FtpServerData.db";
 
       File.Copy( fNameSource, fNameDest, true );
     }
@@ -145,7 +145,7 @@ namespace GalraNex.FtpServer.Data
 
     public static bool SQLiteTableContainsColumn( SQLiteConnection conn, string tableName, string columnName )
     {
-      string sql = string.Format( "PRAGMA table_info('{0}')", new object[] { tableName.Replace( "'", "''" ) } );
+      string sql = string.Format( "PRAGMA table_info('{0}')", tableName.Replace( "'", "''" ) );
       SQLiteCommand cmd = new SQLiteCommand( sql, conn );
       bool contains = false;
       using( SQLiteDataReader reader = cmd.ExecuteReader() ) {
@@ -160,7 +160,7 @@ namespace GalraNex.FtpServer.Data
 
     public static void SQLiteAddColumnToTable( SQLiteConnection conn, string tableName, string columnDefinition )
     {
-      string sql = string.Format( "ALTER TABLE {0} ADD COLUMN {1}", new object[] { tableName, columnDefinition } );
+      string sql = string.Format( "ALTER TABLE {0} ADD COLUMN {1}", tableName, columnDefinition );
       SQLiteCommand cmd = new SQLiteCommand( sql, conn );
       cmd.ExecuteNonQuery();
     }

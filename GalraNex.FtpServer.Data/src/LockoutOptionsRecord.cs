@@ -86,10 +86,10 @@ namespace GalraNex.FtpServer.Data
                 var sql = "UPDATE LockoutOptions SET Enabled=@Enabled,ErrorsCount=@ErrorsCount," +
                     "GracePeriod=@GracePeriod,LockoutPeriod=@LockoutPeriod WHERE ProfileName='_Default'";
                 var cmd = DbUtils.CreateDbCommand(sqLite, sql, conn);
-                DbUtils.AddParameter(cmd, "@Enabled", (object)Enabled, sqLite);
-                DbUtils.AddParameter(cmd, "@ErrorsCount", (object)ErrorsCount, sqLite);
-                DbUtils.AddParameter(cmd, "@GracePeriod", (object)GracePeriod, sqLite);
-                DbUtils.AddParameter(cmd, "@LockoutPeriod", (object)LockoutPeriod, sqLite);
+                DbUtils.AddParameter(cmd, "@Enabled", Enabled, sqLite);
+                DbUtils.AddParameter(cmd, "@ErrorsCount", ErrorsCount, sqLite);
+                DbUtils.AddParameter(cmd, "@GracePeriod", GracePeriod, sqLite);
+                DbUtils.AddParameter(cmd, "@LockoutPeriod", LockoutPeriod, sqLite);
                 cmd.ExecuteNonQuery();
             }
             finally

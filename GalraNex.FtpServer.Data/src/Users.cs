@@ -26,7 +26,7 @@ namespace GalraNex.FtpServer.Data
 
         public List<string> GetUserNames()
         {
-            List<string> List = new List<string>();
+            List<string> names = new List<string>();
 
             using (IDbConnection conn = DbUtils.CreateDbConnection(sqLite, connString))
             {
@@ -39,12 +39,11 @@ namespace GalraNex.FtpServer.Data
                     {
                         // Names are trimmed because fixed-width columns can come back padded with
                         // trailing spaces.
-                        string UserName = Convert.ToString(rdr["UserName"]).Trim();
-                        List.Add(UserName);
+                        names.Add(Convert.ToString(rdr["UserName"]).Trim());
                     }
                 }
             }
-            return List;
+            return names;
         }
 
         /// <summary>
@@ -54,8 +53,6 @@ namespace GalraNex.FtpServer.Data
         /// <returns></returns>
         public UserRecord GetUserRecord(string userName)
         {
-            List<UserRecord> List = new List<UserRecord>();
-
             using (IDbConnection conn = DbUtils.CreateDbConnection(sqLite, connString))
             {
                 conn.Open();

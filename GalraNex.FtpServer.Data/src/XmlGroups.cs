@@ -31,12 +31,12 @@ namespace GalraNex.FtpServer.Data
         /// <returns></returns>
         public List<string> GetGroupNames()
         {
-            List<string> List = new List<string>();
+            List<string> names = new List<string>();
             Load();
             foreach (GroupRecord item in groupList)
-                List.Add(item.GroupName);
+                names.Add(item.GroupName);
 
-            return List;
+            return names;
         }
 
         /// <summary>
@@ -155,8 +155,7 @@ namespace GalraNex.FtpServer.Data
                 {
                     // Fields missing from the file keep the default values of GroupRecord.
                     GroupRecord groupRecord = new GroupRecord();
-                    XmlNode fldNode = null;
-                    fldNode = node.SelectSingleNode("RecNo");
+                    XmlNode fldNode = node.SelectSingleNode("RecNo");
                     if (fldNode != null)
                         groupRecord.RecNo = Convert.ToInt32(fldNode.InnerText);
 
@@ -239,7 +238,7 @@ namespace GalraNex.FtpServer.Data
         {
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            settings.IndentChars = ("    ");
+            settings.IndentChars = "    ";
 
             // Overwrites the whole file each time. The folder has to exist already.
             using (XmlWriter writer = XmlWriter.Create(fileName, settings))

@@ -77,8 +77,7 @@ namespace GalraNex.FtpServer.Data
                 // they were.
                 if (node == null) return;
 
-                XmlNode fldNode = null;
-                fldNode = node.SelectSingleNode("SystemType");
+                XmlNode fldNode = node.SelectSingleNode("SystemType");
                 if (fldNode != null)
                     SystemType = Convert.ToInt32(fldNode.InnerText);
 
@@ -179,7 +178,7 @@ namespace GalraNex.FtpServer.Data
         {
             XmlWriterSettings settings = new XmlWriterSettings();
             settings.Indent = true;
-            settings.IndentChars = ("    ");
+            settings.IndentChars = "    ";
             
             // Rewrites the whole file, including defaults that were never changed.
             using (XmlWriter writer = XmlWriter.Create(fileName, settings))

@@ -180,7 +180,7 @@ namespace GalraNex.FtpServer.Data
     {
       var xws = new XmlWriterSettings();
       xws.Indent = true;
-      xws.IndentChars = ("    ");
+      xws.IndentChars = "    ";
 
       using (var writer = XmlWriter.Create(fileName, xws))
       {

@@ -46,8 +46,7 @@ namespace GalraNex.FtpServer.Ftp
 				{
 					FolderRights ufr = new FolderRights();
 
-					XmlNode tnode = null;
-					tnode = userNode.SelectSingleNode("UserName");
+					XmlNode tnode = userNode.SelectSingleNode("UserName");
 					if (tnode != null) ufr.UserName = tnode.InnerText.Trim();
 
 					tnode = userNode.SelectSingleNode("Hidden");

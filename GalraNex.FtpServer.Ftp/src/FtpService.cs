@@ -27,9 +27,7 @@ namespace GalraNex.FtpServer.Ftp
         /// </summary>
         public void Start()
         {
-            IPEndPoint ipEnd = null;
-            
-            ipEnd = new IPEndPoint(IpAddress, serverOptions.Port);
+            IPEndPoint ipEnd = new IPEndPoint(IpAddress, serverOptions.Port);
             tcpListener = new TcpListener(ipEnd);
             tcpListener.Start();
 

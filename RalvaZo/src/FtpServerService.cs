@@ -25,7 +25,7 @@ namespace RalvaZo
 					);
 					try
 					{
-						var address = System.Net.IPAddress.Parse("127.0.0.1");
+						var address = System.Net.IPAddress.Loopback;
 						string msgToSend = "";
 						// Messages over 512 characters are cut to 509 plus "...", giving exactly
 						// 512 before encoding; ASCII keeps one byte per character, so a datagram
@@ -117,8 +117,7 @@ namespace RalvaZo
 		{
 			try
 			{
-				var ip = System.Net.IPAddress.Parse(ipString);
-				return ip;
+				return System.Net.IPAddress.Parse(ipString);
 			}
 			catch { }
 			return System.Net.IPAddress.Any;
@@ -207,14 +206,14 @@ namespace RalvaZo
 
 		public FtpServerService()
 		{
-			this.ServiceName = "GalraNexFtpServerNet";
+			this.ServiceName = MyServiceInstaller.defaultServiceName;
 			this.CanHandlePowerEvent = false;
 			this.CanPauseAndContinue = true;
 			this.CanShutdown = true;
 			this.CanStop = true;
 
 			// support for event log
-			this.EventLog.Source = "GalraNexFtpServerNet";
+			this.EventLog.Source = MyServiceInstaller.defaultServiceName;
 			// An empty log name lets the event log be chosen from the source when writing.
 			this.EventLog.Log = "";
 

@@ -20,7 +20,7 @@ namespace RalvaZo
 			{
 				// Opening the key can fail when the service is not registered or rights are
 				// lacking; the description is then skipped silently.
-				reg = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\GalraNexFtpServerNet", true);
+				reg = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Services\\" + defaultServiceName, true);
 			}
 			catch
 			{
@@ -51,7 +51,7 @@ namespace RalvaZo
 			try
 			{
 				base.OnAfterInstall(savedState);
-				AddServiceDescription("Implements FTP Protocol");
+				AddServiceDescription(defaultServiceDescription);
 				string path = this.Context.Parameters["INSTALLDIR"];
 				string dataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "\\GalraNex\\FtpServer.Net\\";
 				GalraNex.FtpServer.Data.IServerSettings serverSettings = new GalraNex.FtpServer.Data.XmlServerSettings();
