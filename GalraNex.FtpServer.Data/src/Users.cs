@@ -279,7 +279,7 @@ namespace GalraNex.FtpServer.Data
 
         /// <summary>
         /// Checks login and returns true or false.
-        /// If anonymous, passord is ignored
+        /// If anonymous, password is ignored
         /// </summary>
         /// <param name="userName"></param>
         /// <param name="password"></param>

@@ -57,7 +57,7 @@ namespace GalraNex.FtpServer.Data
         }
 
         /// <summary>
-        /// returns nex available record number
+        /// returns next available record number
         /// </summary>
         /// <returns></returns>
         private int GetNextRecNo()
@@ -97,7 +97,7 @@ namespace GalraNex.FtpServer.Data
         }
 
         /// <summary>
-        /// Updates a grpup in the database
+        /// Updates a group in the database
         /// </summary>
         /// <param name="groupRecord"></param>
         public void UpdateGroupRecord(GroupRecord groupRecord)

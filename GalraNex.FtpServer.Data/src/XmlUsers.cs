@@ -176,7 +176,7 @@ namespace GalraNex.FtpServer.Data
 
         public bool PasswordOK(string userName, string password)
         {
-            if (String.Compare(userName, "anonymous", true) == 0) return true; //anonymous is allways ok
+            if (String.Compare(userName, "anonymous", true) == 0) return true; //anonymous is always ok
             string hashed = GetUserPassword(userName);
             if (hashed == null) return false;
             string pass = Security.HashPassword(password);
