@@ -25,7 +25,6 @@ namespace RalvaZo
 					);
 					try
 					{
-						var address = System.Net.IPAddress.Loopback;
 						string msgToSend = "";
 						// Messages over 512 characters are cut to 509 plus "...", giving exactly
 						// 512 before encoding; ASCII keeps one byte per character, so a datagram
@@ -33,7 +32,7 @@ namespace RalvaZo
 						if (msg.Length > 512) msgToSend = msg.Substring(0, 509) + "...";
 						else msgToSend = msg;
 						var buffer = System.Text.Encoding.ASCII.GetBytes(msgToSend);
-						var remoteEP = new System.Net.IPEndPoint(address, 15501);
+						var remoteEP = new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 15501);
 						sock.SendTo(buffer, remoteEP);
 					}
 					finally
